@@ -1,0 +1,8 @@
+// Stand-in for the ViExtras mod's switcher, which MiroLor finds by name.
+namespace ViExtras
+{
+    public static class Switcher
+    {
+        public static bool Drawing;
+    }
+}
