@@ -29,14 +29,14 @@ public class MiroLorTests
     {
         _packed = packed;
         _script.RaiseTick();
-        return FormattableString.Invariant(
-            $"{SwitchState.Blend} {SwitchState.Selected} {SwitchState.Current} {string.Join(" ", SwitchState.Available)}");
+        var available = string.Concat(Array.ConvertAll(SwitchState.Available, a => a ? 1 : 0));
+        return FormattableString.Invariant($"{SwitchState.Blend} {SwitchState.Selected} {SwitchState.Current} {available}");
     }
 
     [Fact]
     public void ActiveValueShowsTheModes()
     {
-        Assert.Equal("0.5 0 1 False False False True True", Tick(0x211F4));
+        Assert.Equal("0.5 0 1 00011", Tick(0x211F4));
         Assert.Equal("0,0 ", _calls);
     }
 
@@ -44,7 +44,8 @@ public class MiroLorTests
     public void InactiveAfterActiveRestoresTheStockCards()
     {
         Tick(0x211F4);
-        Assert.Equal("0 -1 -1 True True True False False", Tick(-1));
+        Assert.Equal("0 -1 -1 11100", Tick(-1));
+        Assert.Equal("0.5 0 1 00011", Tick(0x211F4));
     }
 
     [Fact]
@@ -58,14 +59,14 @@ public class MiroLorTests
     [Fact]
     public void WritesNothingInactiveFirstUnchangedOnAThrowingNativeOrIntoShortSlots()
     {
-        Assert.Equal("7 7 7 False False False False False", Tick(-1));
+        Assert.Equal("7 7 7 00000", Tick(-1));
         Tick(0x211F4);
         SwitchState.Blend = 7f;
         SwitchState.Available = new bool[4];
-        Assert.Equal("7 0 1 False False False False", Tick(0x211F4));
-        Assert.Equal("0.5 1 1 False False False False", Tick(0x221F4));
+        Assert.Equal("7 0 1 0000", Tick(0x211F4));
+        Assert.Equal("0.5 1 1 0000", Tick(0x221F4));
         Function.Answer = (hash, arguments) => throw new InvalidOperationException();
-        Assert.Equal("0.5 1 1 False False False False", Tick(-1));
+        Assert.Equal("0.5 1 1 0000", Tick(-1));
     }
 
     [Fact]
