@@ -103,8 +103,8 @@ public sealed class MiroLor : Script
         catch (Exception exception)
         {
             GTA.UI.Notification.Show("GTA VI cards: " + exception.Message);
-            // Clearing the field makes FindState look the type up again.
-            _blend = null;
+            // Clearing the fields makes FindState look the type up and the value be written again.
+            _blend = null; _last = int.MinValue;
         }
     }
 }

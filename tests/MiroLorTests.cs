@@ -87,8 +87,7 @@ public class MiroLorTests
         type.CreateType();
         var shown = new System.IO.StringWriter();
         Console.SetOut(shown);
-        var packed = 0x211F4;
-        Function.Answer = (hash, arguments) => packed++;
+        Function.Answer = (hash, arguments) => 0x211F4;
         var script = new MiroLor();
         // Only the third frame is due to look the dropped wheel up again.
         script.RaiseTick();
