@@ -48,7 +48,7 @@ public sealed class MiroLor : Script
         return _blend != null;
     }
 
-    private bool Drawer()
+    private bool Drawing()
     {
         if (_drawing == null && Due(ref _drawerLookAt))
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
@@ -76,7 +76,7 @@ public sealed class MiroLor : Script
             _wrote = false; _last = int.MinValue; return;
         }
         if (!FindState()) return;
-        if (Drawer()) Function.Call((Hash)Cards, 1, 1);
+        if (Drawing()) Function.Call((Hash)Cards, 1, 1);
         // Unchanged values skip the reflection writes.
         if (packed == _last) return;
         _last = packed;
